@@ -31,7 +31,7 @@ namespace RegistryUpdater
                 string regValueName = args[3];
                 try
                 {
-                    RegistryKey regKey = Registry.LocalMachine.OpenSubKey(regKeyName, true);
+                    using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(regKeyName, true))
                     if (regKey != null)
                     {
                         // A missing value makes the list constructor throw, and a non-string-array
@@ -66,6 +66,10 @@ namespace RegistryUpdater
                         stringValue = tempStringList.ToArray();
                         regKey.SetValue(regValueName, stringValue);
                         regKey.Close();
+                    }
+                    else
+                    {
+                        retValue = (int)RetValueType.ERROR_REGISTRY_EXCEPTION;
                     }
                 }
                 catch (Exception)

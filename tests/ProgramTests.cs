@@ -61,9 +61,10 @@ namespace RegistryUpdater.Tests
         }
 
         [Fact]
-        public void MissingOrNonMultiStringValueReturns4()
+        public void MissingKeyOrValueOrNonMultiStringValueReturns4()
         {
             var key = MakeKey("Error", "not a list");
+            Assert.Equal(4, Run("-i", "a", key + @"\Missing", "List"));
             Assert.Equal(4, Run("-i", "a", key, "Missing"));
             Assert.Equal(4, Run("-i", "a", key, "List"));
         }
