@@ -65,7 +65,6 @@ namespace RegistryUpdater
                         }
                         stringValue = tempStringList.ToArray();
                         regKey.SetValue(regValueName, stringValue);
-                        regKey.Close();
                     }
                     else
                     {
